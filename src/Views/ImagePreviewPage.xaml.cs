@@ -1,12 +1,9 @@
-using Acquisition.Models;
 using Acquisition.ViewModels;
 using Cegid.Api.CashManager;
 using Cegid.Api.CashManager.Entities;
 
 using Plugin.Settings;
 using Plugin.Settings.Abstractions;
-using Rg.Plugins.Popup.Extensions;
-using Wibci.LogicCommand;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,6 +1,5 @@
 using System;
 using Acquisition.Modules.Account;
-using Cegid.Api.CashManager.MultiDossier;
 using Cegid.Api.CashManager.MultiDossier.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

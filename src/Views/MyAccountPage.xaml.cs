@@ -1,4 +1,3 @@
-using Acquisition.Business.Tools;
 using Acquisition.Resources;
 using Acquisition.ViewModels;
 using Xamarin.Forms;

@@ -103,13 +103,16 @@ namespace Acquisition.Tests
 
         protected JArray ApiSuppliers => (JArray)Api["Dossiers"][0]["Suppliers"];
 
-        /// <summary>Starts the app; with a token, signed in with it as after an earlier sign-in.</summary>
+        /// <summary>Starts the app; with tok-a or tok-c, signed in with it as after an earlier sign-in.</summary>
         protected void Start(string token = null)
         {
             if (!File.Exists(ApiFile))
                 ApiData();
             if (token != null)
-                File.WriteAllText(Path.Combine(Folder, "app", "settings.json"), JsonConvert.SerializeObject(new { IsLoggedIn = true, AuthToken = token, MultiDossier = true }));
+                File.WriteAllText(Path.Combine(Folder, "app", "settings.json"), JsonConvert.SerializeObject(new
+                {
+                    IsLoggedIn = true, AuthToken = token, Dossier = token == "tok-a" ? "Alpha" : "Gamma", MultiDossier = token == "tok-a",
+                }));
             App = new App();
             App.SendStart();
         }

@@ -66,3 +66,66 @@ namespace Acquisition.Tests
         }
     }
 }
+
+namespace Acquisition.Tests
+{
+    public class CompanyFileTests : AppTest
+    {
+        [Fact]
+        public void ChoosingAnotherCompanyFileOpensItsMainPage()
+        {
+            Start("tok-a");
+            Menu.MultiDossierCommand.Execute(null);
+            var list = Shown<MultiDossierListPage>();
+            var listView = Find<ListView>(list, "ItemsListView");
+            Assert.Equal(new[] { "Alpha (A)", "Beta (B)" }, listView.ItemsSource.Cast<Cegid.Api.CashManager.MultiDossier.Models.MultiDossiers>().Select(d => d.NameEwsIdent));
+
+            list.FindByName<SearchBar>("SearchBar").Text = "bet";
+            list.FindByName<SearchBar>("SearchBar").OnSearchButtonPressed();
+            Assert.Single(listView.ItemsSource.Cast<object>());
+
+            listView.NotifyRowTapped(0, null);
+            var login = Assert.IsType<MultiDossierLoginPage>(Detail.CurrentPage);
+            var webView = Find<WebView>(login, "WebViewCegidPassport");
+            Assert.False(webView.IsVisible);
+            Assert.Equal("https://api.test/mobileredirect?p=B", ((UrlWebViewSource)webView.Source).Url);
+            Assert.Equal("", Settings.AuthToken);
+
+            webView.SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, "https://api.test/m#t=tok-b/1"));
+            webView.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, null, "https://api.test/m#t=tok-b/1", WebNavigationResult.Success));
+            Assert.Same(Main, App.MainPage);
+            Assert.Equal("Beta", Menu.Dossier);
+            Assert.Equal("Beta", ((HomeViewModel)Detail.CurrentPage.BindingContext).DossierName);
+        }
+
+        [Fact]
+        public void WithASingleFileTheEntryIsHiddenAndTheTapDoesNothing()
+        {
+            Start("tok-c");
+            Assert.False(Menu.IsVisible);
+            var menu = (MenuPage)Main.Flyout;
+            var dossierLabel = All<Label>(menu).First(l => l.Text == "Gamma");
+            ((TapGestureRecognizer)dossierLabel.GestureRecognizers[0]).SendTapped(dossierLabel);
+            Assert.IsType<HomePage>(Detail.CurrentPage);
+        }
+
+        [Fact]
+        public void SignOutAsksThenSignsOutAndClearsTheLists()
+        {
+            Start("tok-a");
+            Menu.SuppliersCommand.Execute(null);
+            Shown<SuppliersPage>();
+            Dialogs.Answer = false;
+            Menu.SignOutCommand.Execute(null);
+            Assert.Same(Main, App.MainPage);
+            Assert.True(Settings.IsLoggedIn);
+
+            Dialogs.Answer = true;
+            Menu.SignOutCommand.Execute(null);
+            Assert.IsType<MultiDossierLoginPage>(App.MainPage);
+            Assert.False(Settings.IsLoggedIn);
+            Assert.Equal("", Settings.AuthToken);
+            Assert.Empty(Modules.Suppliers.SuppliersManager.Instance.Data);
+        }
+    }
+}

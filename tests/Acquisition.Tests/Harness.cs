@@ -138,6 +138,14 @@ namespace Acquisition.Tests
 
         protected static string Text(Page page) => string.Join("\n", Host.Platform.Describe(page));
 
+        /// <summary>The web sign-in page goes to the address: the events its web view raises.</summary>
+        protected static void Navigate(Page page, string url)
+        {
+            var webView = Find<WebView>(page, "WebViewCegidPassport");
+            webView.SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, url));
+            webView.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, null, url, WebNavigationResult.Success));
+        }
+
         protected static void WaitFor(Func<bool> condition)
         {
             for (var i = 0; i < 100 && !condition(); i++)

@@ -10,12 +10,6 @@ namespace Acquisition.Tests
     {
         WebView WebView => Find<WebView>(App.MainPage, "WebViewCegidPassport");
 
-        void Navigate(string url)
-        {
-            WebView.SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, url));
-            WebView.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, null, url, WebNavigationResult.Success));
-        }
-
         [Fact]
         public void HostPrintsTheSignInPageThenTheMainPageOfTheStoredToken()
         {
@@ -40,9 +34,9 @@ namespace Acquisition.Tests
             Assert.Equal("https://api.test/account/logout", ((UrlWebViewSource)WebView.Source).Url);
             Assert.True(WebView.IsVisible);
 
-            Navigate("https://api.test/account/login?username=ann%40test.org");
+            Navigate(App.MainPage, "https://api.test/account/login?username=ann%40test.org");
             Assert.Equal("ann@test.org", Settings.UserEmail);
-            Navigate("https://api.test/mobile#t=tok-b/expires=3600");
+            Navigate(App.MainPage, "https://api.test/mobile#t=tok-b/expires=3600");
 
             Assert.Same(Main, App.MainPage);
             Assert.True(Settings.IsLoggedIn);
@@ -59,7 +53,7 @@ namespace Acquisition.Tests
         public void AnUnknownTokenLeadsBackToTheSignInPageSignedOut()
         {
             Start();
-            Navigate("https://api.test/mobile#t=nobody/x");
+            Navigate(App.MainPage, "https://api.test/mobile#t=nobody/x");
             Assert.IsType<MultiDossierLoginPage>(App.MainPage);
             Assert.False(Settings.IsLoggedIn);
             Assert.Equal("", Settings.AuthToken);
@@ -91,8 +85,7 @@ namespace Acquisition.Tests
             Assert.Equal("https://api.test/mobileredirect?p=B", ((UrlWebViewSource)webView.Source).Url);
             Assert.Equal("", Settings.AuthToken);
 
-            webView.SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, "https://api.test/m#t=tok-b/1"));
-            webView.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, null, "https://api.test/m#t=tok-b/1", WebNavigationResult.Success));
+            Navigate(login, "https://api.test/m#t=tok-b/1");
             Assert.Same(Main, App.MainPage);
             Assert.Equal("Beta", Menu.Dossier);
             Assert.Equal("Beta", ((HomeViewModel)Detail.CurrentPage.BindingContext).DossierName);

@@ -4,6 +4,7 @@ using Acquisition.Modules.Dossiers;
 using Acquisition.Modules.Suppliers;
 using Acquisition.ViewModels;
 using Acquisition.Views;
+using Acr.UserDialogs;
 using Cegid.Api.CashManager;
 using Cegid.Api.CashManager.Authentication.Models;
 using Plugin.Media.Abstractions;
@@ -40,6 +41,7 @@ namespace Acquisition
 
         public static void GoToMainPage()
         {
+            UserDialogs.Instance.HideLoading();
             MasterDetailPage = new FlyoutPage
             {
                 Flyout = new MenuPage(),
@@ -51,6 +53,7 @@ namespace Acquisition
         /// <summary>Signs out: the sign-in settings and the loaded lists go, and the sign-in page opens.</summary>
         public static void GoToLoginPage()
         {
+            UserDialogs.Instance.HideLoading();
             Settings.IsLoggedIn = false;
             Settings.AuthToken = "";
             ClearLoadedLists();

@@ -7,15 +7,13 @@ namespace Acquisition.Modules
 {
     public class DataListManagerEventArgs<T> : EventArgs
     {
-        public DataListManagerEventArgs(DataPage<T> data, string error = null)
+        public DataListManagerEventArgs(DataPage<T> data)
         {
             Data = data;
-            Error = error;
         }
 
         /// <summary>The page just loaded.</summary>
         public DataPage<T> Data { get; }
-        public string Error { get; }
     }
 
     /// <summary>
@@ -45,7 +43,7 @@ namespace Acquisition.Modules
 
             if (result.HaveError)
             {
-                OnLoadingError?.Invoke(this, new DataListManagerEventArgs<T>(result.Data, result.Error));
+                OnLoadingError?.Invoke(this, new DataListManagerEventArgs<T>(result.Data));
                 return;
             }
 
@@ -53,6 +51,15 @@ namespace Acquisition.Modules
                 Data.Clear();
             Data.AddRange(result.Data.Data);
             OnLoaded?.Invoke(this, new DataListManagerEventArgs<T>(result.Data));
+        }
+
+        /// <summary>Deletes through the API: an item that the API removed leaves the list.</summary>
+        protected async Task<ApiResult<bool>> Remove(T item, Task<ApiResult<bool>> deletion)
+        {
+            var result = await deletion;
+            if (result.Data)
+                Data.Remove(item);
+            return result;
         }
 
         /// <summary>Loads the first page again under the current filters.</summary>

@@ -76,7 +76,7 @@ namespace Cegid.Api.CashManager
             var account = data.Accounts.FirstOrDefault(a => a.Token == Token?.access_token);
             var dossier = data.Dossiers.FirstOrDefault(d => d.Code == account?.Dossier);
             if (dossier == null)
-                return Task.FromResult(new ApiResult<T> { HaveError = true, Error = "Unknown token" });
+                return Task.FromResult(new ApiResult<T> { HaveError = true });
 
             var result = call(data, account, dossier);
             if (save)
@@ -89,6 +89,22 @@ namespace Cegid.Api.CashManager
 
         static bool Contains(string text, string searchText) =>
             text != null && text.IndexOf(searchText, StringComparison.OrdinalIgnoreCase) >= 0;
+
+        static int NextId<T>(List<T> items, Func<T, int> id) => items.Select(id).DefaultIfEmpty().Max() + 1;
+
+        /// <summary>Replaces the item of the same Id; an item without a known Id is added with a new one.</summary>
+        static T Save<T>(List<T> items, T item, Func<T, int> id, Action<int> setId)
+        {
+            var index = items.FindIndex(i => id(i) == id(item));
+            if (index >= 0)
+                items[index] = item;
+            else
+            {
+                setId(NextId(items, id));
+                items.Add(item);
+            }
+            return item;
+        }
 
         static DataPage<T> Page<T>(IEnumerable<T> items, DataFilter filter) => new DataPage<T>
         {
@@ -123,21 +139,11 @@ namespace Cegid.Api.CashManager
                 .OrderBy(s => s.Name), filter);
         });
 
-        /// <summary>A supplier without a known Id is created with a new one.</summary>
+        /// <summary>A supplier without a known Id is created with a new one; documents show the saved supplier.</summary>
         public Task<ApiResult<Supplier>> SaveSupplier(Supplier supplier) => Call((data, account, dossier) =>
         {
-            var index = dossier.Suppliers.FindIndex(s => s.Id == supplier.Id);
-            if (index < 0)
-            {
-                supplier.Id = dossier.Suppliers.Select(s => s.Id).DefaultIfEmpty().Max() + 1;
-                dossier.Suppliers.Add(supplier);
-            }
-            else
-            {
-                dossier.Suppliers[index] = supplier;
-                dossier.Documents.Where(d => d.Supplier?.Id == supplier.Id).ToList().ForEach(d => d.Supplier = supplier);
-            }
-            return supplier;
+            dossier.Documents.Where(d => d.Supplier?.Id == supplier.Id).ToList().ForEach(d => d.Supplier = supplier);
+            return Save(dossier.Suppliers, supplier, s => s.Id, id => supplier.Id = id);
         }, true);
 
         public Task<ApiResult<bool>> DeleteSupplier(Supplier supplier) =>
@@ -160,18 +166,8 @@ namespace Cegid.Api.CashManager
         public Task<ApiResult<Document>> GetDocument(int id) =>
             Call((data, account, dossier) => dossier.Documents.FirstOrDefault(d => d.Id == id));
 
-        public Task<ApiResult<Document>> SaveDocument(Document document) => Call((data, account, dossier) =>
-        {
-            var index = dossier.Documents.FindIndex(d => d.Id == document.Id);
-            if (index < 0)
-            {
-                document.Id = dossier.Documents.Select(d => d.Id).DefaultIfEmpty().Max() + 1;
-                dossier.Documents.Add(document);
-            }
-            else
-                dossier.Documents[index] = document;
-            return document;
-        }, true);
+        public Task<ApiResult<Document>> SaveDocument(Document document) =>
+            Call((data, account, dossier) => Save(dossier.Documents, document, d => d.Id, id => document.Id = id), true);
 
         public Task<ApiResult<bool>> DeleteDocument(Document document) =>
             Call((data, account, dossier) => dossier.Documents.RemoveAll(d => d.Id == document.Id) > 0, true);
@@ -182,7 +178,7 @@ namespace Cegid.Api.CashManager
         {
             var document = new Document
             {
-                Id = dossier.Documents.Select(d => d.Id).DefaultIfEmpty().Max() + 1,
+                Id = NextId(dossier.Documents, d => d.Id),
                 Type = type,
                 DocStatus = 0,
                 Filename = filename,

@@ -21,7 +21,6 @@ namespace Ixriren.Api.Common.Models
     {
         public T Data { get; set; }
         public bool HaveError { get; set; }
-        public string Error { get; set; }
     }
 
     /// <summary>One page of a list.</summary>

@@ -38,7 +38,7 @@ namespace Acquisition.Tests
             Assert.Contains("Office Depot", text);
             Assert.Contains("F-1", text);
             Assert.Contains(120m.ToString("N2") + " EUR", text);
-            Assert.Equal(DateTime.Today, Find<Picker>(page, "Currencies").Parent.LogicalChildren.OfType<NullableDatePicker>().Single().NullableDate);
+            Assert.Equal(DateTime.Today, All<NullableDatePicker>(page).Single().NullableDate);
             Assert.Equal("EUR", Find<Picker>(page, "Currencies").SelectedItem);
             var vats = Find<ListView>(page, "VatsListView");
             Assert.Single(vats.ItemsSource.Cast<object>());
@@ -51,6 +51,7 @@ namespace Acquisition.Tests
             OpenInvoice();
             All<Entry>(page).Single().Text = "F-99";
             Find<Picker>(page, "Currencies").SelectedItem = "USD";
+            All<NullableDatePicker>(page).Single().Date = new DateTime(2020, 5, 4);
             var supplierLabel = All<Label>(page).First(l => l.Text == "Office Depot");
             ((TapGestureRecognizer)supplierLabel.GestureRecognizers[0]).SendTapped(supplierLabel);
             page.SendDisappearing();
@@ -68,7 +69,8 @@ namespace Acquisition.Tests
             Leave();
             Assert.Equal(Resources.Resources.InvoicePageConfirmSave, Dialogs.Messages.Single());
             var saved = ApiDocuments.Single();
-            Assert.Equal(("F-99", "USD", "Northwind"), ((string)saved["InvoiceNumber"], (string)saved["Currency"], (string)saved["Supplier"]["Name"]));
+            Assert.Equal(("F-99", "USD", "Northwind", new DateTime(2020, 5, 4)),
+                ((string)saved["InvoiceNumber"], (string)saved["Currency"], (string)saved["Supplier"]["Name"], (DateTime)saved["InvoiceDate"]));
             Assert.Equal("F-99", list.GroupedItems[0][0].InvoiceNumber);
         }
 

@@ -139,5 +139,18 @@ namespace Acquisition.Tests
             Assert.Empty(UploadsManager.Instance.Data);
             Assert.IsType<UploadsPage>(Detail.CurrentPage);
         }
+
+        [Fact]
+        public void AFailedUploadStaysQueuedOnceAndOnDisk()
+        {
+            Directory.CreateDirectory(Path.Combine(Taken, "Uploading", "sales"));
+            File.Copy(Picture("mp-1.jpg", 10, 10), Path.Combine(Taken, "Uploading", "sales", "mp-1.jpg"));
+            File.WriteAllText(Path.Combine(AppData, "settings.json"), "{\"IsLoggedIn\": true, \"AuthToken\": \"revoked\"}");
+            Start();
+            Helpers.PhotoManagerHelper.RestartUploadingQueued();
+            Assert.Equal("mp-1.jpg", UploadsManager.Instance.Data.Single().Filename);
+            Assert.True(File.Exists(Path.Combine(Taken, "Uploading", "sales", "mp-1.jpg")));
+            Assert.Equal("mp-1.jpg", Uploads.Items.Single().Filename);
+        }
     }
 }

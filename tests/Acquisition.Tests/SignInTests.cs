@@ -77,8 +77,10 @@ namespace Acquisition.Tests
             list.FindByName<SearchBar>("SearchBar").Text = "bet";
             list.FindByName<SearchBar>("SearchBar").OnSearchButtonPressed();
             Assert.Single(listView.ItemsSource.Cast<object>());
+            list.FindByName<SearchBar>("SearchBar").Text = "";
+            Assert.Equal(2, listView.ItemsSource.Cast<object>().Count());
 
-            listView.NotifyRowTapped(0, null);
+            listView.NotifyRowTapped(1, null);
             var login = Assert.IsType<MultiDossierLoginPage>(Detail.CurrentPage);
             var webView = Find<WebView>(login, "WebViewCegidPassport");
             Assert.False(webView.IsVisible);

@@ -47,13 +47,7 @@ namespace Acquisition.Modules.Documents
 
         public Task<ApiResult<Document>> Save(Document document) => CashManagerApi.Instance.SaveDocument(document);
 
-        public async Task<ApiResult<bool>> Delete(Document document)
-        {
-            var result = await CashManagerApi.Instance.DeleteDocument(document);
-            if (result.Data)
-                Data.Remove(document);
-            return result;
-        }
+        public Task<ApiResult<bool>> Delete(Document document) => Remove(document, CashManagerApi.Instance.DeleteDocument(document));
     }
 
     public class PurchasesDocumentManager : DocumentsManager

@@ -14,12 +14,6 @@ namespace Acquisition.Modules.Suppliers
 
         public Task<ApiResult<Supplier>> Save(Supplier supplier) => CashManagerApi.Instance.SaveSupplier(supplier);
 
-        public async Task<ApiResult<bool>> Delete(Supplier supplier)
-        {
-            var result = await CashManagerApi.Instance.DeleteSupplier(supplier);
-            if (result.Data)
-                Data.Remove(supplier);
-            return result;
-        }
+        public Task<ApiResult<bool>> Delete(Supplier supplier) => Remove(supplier, CashManagerApi.Instance.DeleteSupplier(supplier));
     }
 }

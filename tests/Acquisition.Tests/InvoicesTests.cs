@@ -20,7 +20,7 @@ namespace Acquisition.Tests
         void OpenPurchases()
         {
             ApiData(new[] { Supplier(1, "Office Depot") }, Enumerable.Range(1, 24)
-                .Select(i => Doc(i, "purchases", 3, i % 3, Supplier(1, "Office Depot"), 10 * i, "F-" + i, duplicateId: i == 7 ? 4 : 0))
+                .Select(i => Doc(i, "purchases", 3, DateTime.Today.DayOfYear > 2 ? i % 3 : 0, Supplier(1, "Office Depot"), 10 * i, "F-" + i, duplicateId: i == 7 ? 4 : 0))
                 .Concat(new[] { Doc(30, "purchases", -1, 0), Doc(31, "purchases", 1, 0), Doc(32, "purchases", 3, LastYear, number: "OLD"), Doc(33, "sales", 3, 0) }));
             Start("tok-a");
             Menu.PurchasesInvoicesCommand.Execute(null);

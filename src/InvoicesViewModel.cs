@@ -8,7 +8,6 @@ using Acquisition.Modules.Common;
 using Acquisition.Modules.Documents;
 using Acr.UserDialogs;
 using Cegid.Api.CashManager.Documents.Models;
-using Ixriren.Api.Common.Models;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
@@ -115,9 +114,7 @@ namespace Acquisition
             if (SearchText == "")
                 SearchText = null;
 
-            DocMgr.DataFilter.Filters.RemoveAll(d => d.property == "searchText");
-            if (!string.IsNullOrWhiteSpace(SearchText))
-                DocMgr.DataFilter.Filters.Add(new FilterProperty { property = "searchText", value = SearchText });
+            DocMgr.SetFilter("searchText", SearchText);
 
             IsBusy = true;
             DocMgr.Search();

@@ -53,6 +53,14 @@ namespace Acquisition.Modules
             OnLoaded?.Invoke(this, new DataListManagerEventArgs<T>(result.Data));
         }
 
+        /// <summary>Sets the filter on that property; an empty value drops it.</summary>
+        public void SetFilter(string property, string value)
+        {
+            DataFilter.Filters.RemoveAll(f => f.property == property);
+            if (!string.IsNullOrWhiteSpace(value))
+                DataFilter.Filters.Add(new FilterProperty { property = property, value = value });
+        }
+
         /// <summary>Deletes through the API: an item that the API removed leaves the list.</summary>
         protected async Task<ApiResult<bool>> Remove(T item, Task<ApiResult<bool>> deletion)
         {

@@ -7,7 +7,6 @@ using Acquisition.Modules.Common;
 using Acquisition.Modules.Dossiers;
 using Acquisition.Views;
 using Cegid.Api.CashManager.MultiDossier.Models;
-using Ixriren.Api.Common.Models;
 using Xamarin.Forms;
 
 namespace Acquisition.ViewModels
@@ -80,9 +79,7 @@ namespace Acquisition.ViewModels
             if (SearchText == "")
                 SearchText = null;
 
-            Mgr.DataFilter.Filters.RemoveAll(d => d.property == "searchText");
-            if (!string.IsNullOrWhiteSpace(SearchText))
-                Mgr.DataFilter.Filters.Add(new FilterProperty { property = "searchText", value = SearchText });
+            Mgr.SetFilter("searchText", SearchText);
 
             IsBusy = true;
             Items.Clear();

@@ -26,17 +26,13 @@ namespace Acquisition.Modules.Documents
             set
             {
                 dateFilterIdx = value;
-                DataFilter.Filters.RemoveAll(f => f.property == "dateFrom" || f.property == "dateTo");
                 var today = DateTime.Today;
                 var from = value == 0 ? new DateTime(today.Year, today.Month, 1)
                     : value == 1 ? new DateTime(today.Year, 1, 1)
                     : value == 2 ? new DateTime(today.Year - 1, 1, 1)
                     : (DateTime?)null;
-                if (from == null)
-                    return;
-                DataFilter.Filters.Add(new FilterProperty { property = "dateFrom", value = from.Value.ToString("yyyy-MM-dd") });
-                if (value == 2)
-                    DataFilter.Filters.Add(new FilterProperty { property = "dateTo", value = new DateTime(today.Year - 1, 12, 31).ToString("yyyy-MM-dd") });
+                SetFilter("dateFrom", from?.ToString("yyyy-MM-dd"));
+                SetFilter("dateTo", value == 2 ? new DateTime(today.Year - 1, 12, 31).ToString("yyyy-MM-dd") : null);
             }
         }
 

@@ -151,7 +151,7 @@ namespace Cegid.Common.Singleton
             get
             {
                 var url = Environment.GetEnvironmentVariable("ACQUISITION_API_URL");
-                return string.IsNullOrEmpty(url) ? "https://localhost/cashmanager/" : url.TrimEnd('/') + "/";
+                return string.IsNullOrEmpty(url) ? "https://localhost/" : url.TrimEnd('/') + "/";
             }
         }
     }

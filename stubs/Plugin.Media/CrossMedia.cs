@@ -24,21 +24,14 @@ namespace Plugin.Media.Abstractions
         public PhotoSize PhotoSize { get; set; }
     }
 
-    public class MediaFile : IDisposable
+    public class MediaFile
     {
-        readonly Func<Stream> streamGetter;
-
         public MediaFile(string path, Func<Stream> streamGetter, Func<Stream> streamGetterForExternalStorage = null, string albumPath = null, string originalFilename = null)
         {
             Path = path;
-            this.streamGetter = streamGetter ?? (() => File.OpenRead(path));
         }
 
         public string Path { get; }
-
-        public Stream GetStream() => streamGetter();
-
-        public void Dispose() { }
     }
 
     public interface IMedia

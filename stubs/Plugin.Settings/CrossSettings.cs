@@ -15,7 +15,6 @@ namespace Plugin.Settings.Abstractions
         bool GetValueOrDefault(string key, bool defaultValue, string fileName = null);
         bool AddOrUpdateValue(string key, string value, string fileName = null);
         bool AddOrUpdateValue(string key, bool value, string fileName = null);
-        void Remove(string key, string fileName = null);
     }
 }
 
@@ -39,7 +38,7 @@ namespace Plugin.Settings
         static bool Set(string key, JToken value)
         {
             var values = Read();
-            if (value == null) values.Remove(key); else values[key] = value;
+            values[key] = value;
             File.WriteAllText(FilePath, JsonConvert.SerializeObject(values, Formatting.Indented));
             return true;
         }
@@ -48,6 +47,5 @@ namespace Plugin.Settings
         public bool GetValueOrDefault(string key, bool defaultValue, string fileName = null) => Get(key, defaultValue);
         public bool AddOrUpdateValue(string key, string value, string fileName = null) => Set(key, value);
         public bool AddOrUpdateValue(string key, bool value, string fileName = null) => Set(key, value);
-        public void Remove(string key, string fileName = null) => Set(key, null);
     }
 }

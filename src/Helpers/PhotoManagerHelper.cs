@@ -161,9 +161,8 @@ namespace Acquisition.Helpers
         public static byte[] LoadFileAsBytes(string path)
         {
             var file = new FileInfo(path);
-            // The stream is not disposed here, so the file handle stays open until collected.
-            var stream = file.OpenRead();
-            return ReadFileAsBytes(stream);
+            using (var stream = file.OpenRead())
+                return ReadFileAsBytes(stream);
         }
 
         public static byte[] ReadFileAsBytes(Stream input)

@@ -136,6 +136,7 @@ namespace Acquisition.Tests
             Start("tok-a");
             Assert.Equal(new[] { ("sales", "mp-2.jpg"), ("purchases", "mp-1.jpg") }, ApiDocuments.Select(d => ((string)d["Type"], (string)d["Filename"])));
             Assert.True(File.Exists(Path.Combine(Taken, "mp-1.jpg")));
+            using (File.Open(Path.Combine(Taken, "mp-1.jpg"), FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
             Assert.Empty(UploadsManager.Instance.Data);
             Assert.IsType<UploadsPage>(Detail.CurrentPage);
         }

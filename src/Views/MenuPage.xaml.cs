@@ -16,10 +16,9 @@ namespace Acquisition.Views
         [Obsolete]
         async void TapGestureRecognizer_Tapped(System.Object sender, System.EventArgs e)
         {
-            InfoPopupPage infoPage = new InfoPopupPage();
             // The menu closes only after the popup push completes.
-            await PopupNavigation.Instance.PushAsync(infoPage);
-            ((FlyoutPage)App.MasterDetailPage).IsPresented = false;
+            await PopupNavigation.Instance.PushAsync(new InfoPopupPage());
+            App.MasterDetailPage.IsPresented = false;
         }
         void TapGestureRecognizer_Tapped_1(System.Object sender, System.EventArgs e)
         {
@@ -27,8 +26,8 @@ namespace Acquisition.Views
             // the detail stack and the menu closes.
             if (Settings.MultiDossier)
             {
-                ((FlyoutPage)App.MasterDetailPage).Detail = new NavigationPage(new MultiDossierListPage());
-                ((FlyoutPage)App.MasterDetailPage).IsPresented = false;
+                App.MasterDetailPage.Detail = new NavigationPage(new MultiDossierListPage());
+                App.MasterDetailPage.IsPresented = false;
             }
         }
     }

@@ -69,11 +69,9 @@ namespace Acquisition
             {
                 // The file is deleted before the list entries, so a failed delete leaves both
                 // lists unchanged.
-                var file = new FileInfo(p.FilePath);
-                file.Delete();
+                new FileInfo(p.FilePath).Delete();
 
-                var removeList = new List<UploadFile>() { p };
-                this.Items.RemoveRange(removeList);
+                this.Items.RemoveRange(new[] { p });
                  
                 // Manager entries are matched by path because the list item may be a separate
                 // object built from the disk scan.
@@ -191,9 +189,9 @@ namespace Acquisition
                     return;
                 }
 
-                foreach (var fil in dir.GetFiles("*.jpg"))
+                foreach (var file in dir.GetFiles("*.jpg"))
                 {
-                    fil.Delete();
+                    file.Delete();
                 }
 
 

@@ -27,14 +27,12 @@ namespace Acquisition.Helpers
             // capture time.
             string name = "mp-" + System.DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".jpg";
 
-            var file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
+            return await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
             {
                 SaveToAlbum = false,
                 Directory = "CMTemp",
                 Name = name,
             });
-
-            return file;
         }
 
         public static void ClearTemp()
@@ -64,12 +62,12 @@ namespace Acquisition.Helpers
             if (!uploadingSubfolder.Exists) uploadingSubfolder.Create();
 
             var source = new FileInfo(path);
-            var idestination = new FileInfo(Path.Combine(uploadingSubfolder.FullName, source.Name));
+            var target = new FileInfo(Path.Combine(uploadingSubfolder.FullName, source.Name));
 
             // An earlier copy with the same name is deleted so CopyTo does not throw.
-            if (idestination.Exists) idestination.Delete();
+            if (target.Exists) target.Delete();
 
-            FileInfo destination = source.CopyTo(idestination.FullName);
+            FileInfo destination = source.CopyTo(target.FullName);
 
             return destination.FullName;
         }
@@ -82,8 +80,7 @@ namespace Acquisition.Helpers
                 return null;
             }
 
-            var path = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions { PhotoSize = PhotoSize.Medium });
-            return path;
+            return await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions { PhotoSize = PhotoSize.Medium });
         }
 
         private static async Task<byte[]> ReduceImageToUpload(string filepath)
@@ -108,37 +105,37 @@ namespace Acquisition.Helpers
         /// </summary>
         public static async void ProcessPhoto(MediaFile file, string type, string category = "")
         {
-            var sfile = new FileInfo(file.Path);
+            var sourceFile = new FileInfo(file.Path);
             var uploadFile = new UploadFile()
             {
-                Filename = sfile.Name,
+                Filename = sourceFile.Name,
                 Bytes = await ReduceImageToUpload(file.Path),
                 FilePath = file.Path,
-                Date = sfile.CreationTime,
+                Date = sourceFile.CreationTime,
                 Type = type,
                 Category = category,
-                Size = Utilities.SizeSuffix(sfile.Length, 1),
+                Size = Utilities.SizeSuffix(sourceFile.Length, 1),
             };
 
             uploadFile.DidUploadCompleted += async (sender, e) =>
             {
-                UploadFile uf = (UploadFile)sender;
+                UploadFile uploadedFile = (UploadFile)sender;
 
                 // Files re-queued from the Uploading folder are moved back into the storage folder
                 // once the upload ends, by stripping the "Uploading/" and type segments from the
                 // path; this assumes forward-slash separators.
-                if (uf.FilePath.Contains("Uploading/"))
+                if (uploadedFile.FilePath.Contains("Uploading/"))
                 {
-                    string newpath = uf.FilePath.Replace("Uploading/", "").Replace("purchases/", "").Replace("sales/", "");
-                    FileInfo source = new FileInfo(uf.FilePath);
-                    var idestination = new FileInfo(newpath);
+                    string newpath = uploadedFile.FilePath.Replace("Uploading/", "").Replace("purchases/", "").Replace("sales/", "");
+                    FileInfo source = new FileInfo(uploadedFile.FilePath);
+                    var destination = new FileInfo(newpath);
                     // Any file already at the target path is removed first, because
                     // FileInfo.MoveTo throws when the destination exists.
-                    idestination.Delete();
+                    destination.Delete();
                     source.MoveTo(newpath);
                 }
 
-                if (uf.Type == "purchases")
+                if (uploadedFile.Type == "purchases")
                 {
                     // Filter indexes 0, 1 and 3 are the ones counted as covering the current year;
                     // any other index is reset to 1 so the new document can appear in the
@@ -201,14 +198,14 @@ namespace Acquisition.Helpers
                 return;
 
             FileInfo[] files = uploadingFolder.GetFiles("*.jpg", SearchOption.AllDirectories);
-            UploadsManager up = UploadsManager.Instance;
+            UploadsManager uploads = UploadsManager.Instance;
             // Names start with a sortable timestamp, so descending order queues the newest
             // pictures first.
             foreach (var file in files.OrderByDescending(f => f.Name))
             {
                 // Files already known to the upload manager by name are skipped, so calling this
                 // twice does not queue duplicates.
-                if (!up.Data.Any(d => d.Filename == file.Name))
+                if (!uploads.Data.Any(d => d.Filename == file.Name))
                 {
                     // The document type is taken from the subfolder name written by
                     // CopyToUploading; anything outside "purchases" is treated as sales.

@@ -74,9 +74,9 @@ namespace Acquisition
         }
 
 
-        private void ShowPicker(Picker obj)
+        private void ShowPicker(Picker picker)
         {
-            obj.Focus();
+            picker.Focus();
         }
 
 
@@ -250,7 +250,7 @@ namespace Acquisition
                 // only then.
                 if (result.Data)
                 {
-                    RemoveDocumentFromScreen(supplier);
+                    RemoveSupplierFromScreen(supplier);
                     UserDialogs.Instance.HideLoading();
                     UserDialogs.Instance.Toast(Resources.Resources.SupplierPageDeleted);
                 }
@@ -264,7 +264,7 @@ namespace Acquisition
 
         }
 
-        private void RemoveDocumentFromScreen(Supplier supplier)
+        private void RemoveSupplierFromScreen(Supplier supplier)
         {
             if (this.Items.Contains(supplier))
             {

@@ -50,11 +50,11 @@ namespace Acquisition.Views
             // import date instead of opening the document.
             if (item.DocStatus == -1)
             {
-                var temp = AppResources.OCRFailed + Environment.NewLine + "__________________" + Environment.NewLine;
-                temp += Environment.NewLine + AppResources.OriginalName + ": " + item.OriginalName;
-                temp += Environment.NewLine + Environment.NewLine + AppResources.DateOfImport + ": " + item.ImportDate;
+                var message = AppResources.OCRFailed + Environment.NewLine + "__________________" + Environment.NewLine;
+                message += Environment.NewLine + AppResources.OriginalName + ": " + item.OriginalName;
+                message += Environment.NewLine + Environment.NewLine + AppResources.DateOfImport + ": " + item.ImportDate;
 
-                UserDialogs.Instance.Alert(temp);
+                UserDialogs.Instance.Alert(message);
                 return;
             }
             // Any other status up to 2 means recognition is still running. Only documents above 2
@@ -77,11 +77,11 @@ namespace Acquisition.Views
 
             if (item.DocStatus == -1)
             {
-                var temp = AppResources.OCRFailed + Environment.NewLine + "__________________" + Environment.NewLine;
-                temp += Environment.NewLine + AppResources.OriginalName + ": " + item.OriginalName;
-                temp += Environment.NewLine + Environment.NewLine + AppResources.DateOfImport + ": " + item.ImportDate;
+                var message = AppResources.OCRFailed + Environment.NewLine + "__________________" + Environment.NewLine;
+                message += Environment.NewLine + AppResources.OriginalName + ": " + item.OriginalName;
+                message += Environment.NewLine + Environment.NewLine + AppResources.DateOfImport + ": " + item.ImportDate;
 
-                UserDialogs.Instance.Alert(temp);
+                UserDialogs.Instance.Alert(message);
                 return;
             }
             if (item.DocStatus <= 2)
